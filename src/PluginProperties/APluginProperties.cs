@@ -152,7 +152,7 @@ namespace GisCore.PluginProperties
 		/// <param name="expression"> Expression which contains changed property </param>
 		protected void OnPropertyChanged(Expression<Func<object>> expression)
 		{
-			OnPropertyChanged(expression.GetPropertyName());
+			OnPropertyChanged(Property.GetPropertyName(expression));
 		}
 
 		/// <summary>

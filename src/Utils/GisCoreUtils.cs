@@ -19,7 +19,7 @@ using ESRI.ArcGIS.Client;
 using NLog;
 using ProjNet.CoordinateSystems;
 using ProjNet.CoordinateSystems.Transformations;
-using ProjNet.Converters.WellKnownText;
+using ProjNet.IO.CoordinateSystems;
 
 namespace GisCore.Utils
 {
@@ -177,7 +177,7 @@ namespace GisCore.Utils
 			var cFac = new CoordinateSystemFactory();
 
 			//Preset of WGS84 coordinate system
-			ICoordinateSystem gcs1 = GeographicCoordinateSystem.WGS84;
+			CoordinateSystem gcs1 = GeographicCoordinateSystem.WGS84;
 			//Preset of JTSK coordinate system
 			const string inWkt = "PROJCS[\"S-JTSK_Krovak_East_North\",GEOGCS[\"GCS_S_JTSK\"," + 
 					"DATUM[\"Jednotne_Trigonometricke_Site_Katastralni\",SPHEROID[\"Bessel_1841\",6377397.155,299.1528128],TOWGS84[570.8,85.7,462.8,4.998,1.587,5.261,3.56]]," + 
@@ -188,7 +188,7 @@ namespace GisCore.Utils
 					"UNIT[\"Meter\",-1],AUTHORITY[\"EPSG\",\"102067\"]]";
 
 			// The cast gives null if the WKT is not a projected system.
-			var gcs2 = CoordinateSystemWktReader.Parse(inWkt) as IProjectedCoordinateSystem;
+			var gcs2 = CoordinateSystemWktReader.Parse(inWkt) as ProjectedCoordinateSystem;
 
 			//Creation of a translation from WGS84 to JTSK and from JTSK to WGS84
 			jtskToWGStranslation = new CoordinateTransformationFactory().CreateFromCoordinateSystems(gcs1, gcs2 /* projected */);
@@ -529,10 +529,7 @@ namespace GisCore.Utils
 			}
 			else if (type.IsArray)
 			{
-				// The element type is recovered by removing "[]" from the name; for
-				// multi-dimensional arrays, arrays of arrays, or types outside mscorlib and the
-				// calling assembly, Type.GetType may return null.
-				Type elementType = Type.GetType(type.FullName.Replace("[]", string.Empty));
+				Type elementType = type.GetElementType();
 				var array = obj as Array;
 				Array copied = Array.CreateInstance(elementType, array.Length);
 				for (int i = 0; i < array.Length; i++)
