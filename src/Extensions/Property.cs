@@ -75,8 +75,8 @@ namespace GisCore.Extensions
                 MemberExpression memberExpression = (MemberExpression)expression;
 
                 // Recursion stops at a non-member node such as a parameter or a constant, whose
-                // name is not included.
-                if (memberExpression.Expression.NodeType == ExpressionType.MemberAccess)
+                // name is not included, and at a static member, which has no object expression.
+                if (memberExpression.Expression != null && memberExpression.Expression.NodeType == ExpressionType.MemberAccess)
                 {
                     return GetMemberName(memberExpression.Expression) + "." + memberExpression.Member.Name;
                 }

@@ -223,9 +223,9 @@ namespace GisCore.PluginEvents
                             {
                                 logger.ErrorException(ex.Message, ex);
                                 
-                                // Shows a message box from a worker thread, which blocks that
-                                // delivery until the user closes it.
-                                System.Windows.MessageBox.Show(ex.Message + "\n" + ex.StackTrace, "Error: Notify event");
+                                // The message box is shown on its own task, so delivery goes on
+                                // while it is open.
+                                System.Threading.Tasks.Task.Run(() => { System.Windows.MessageBox.Show(ex.Message + "\n" + ex.StackTrace, "Error: Notify event"); });
                             }
                             if (logger.IsTraceEnabled)
                             {
@@ -250,7 +250,7 @@ namespace GisCore.PluginEvents
                 {
                     logger.ErrorException(ex.Message, ex);
                     
-                    System.Windows.MessageBox.Show(ex.Message + "\n" + ex.StackTrace, "Error");
+                    System.Threading.Tasks.Task.Run(() => { System.Windows.MessageBox.Show(ex.Message + "\n" + ex.StackTrace, "Error"); });
                 }
 
                 // Counted on every pass, including ones that ended in an exception.

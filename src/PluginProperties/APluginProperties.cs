@@ -52,14 +52,13 @@ namespace GisCore.PluginProperties
 		{
 			add
 			{
-				_updatedEvent += value;
+				lock( _updateLock ) _updatedEvent += value;
 				// Late subscribers that join after the first Update are invoked right away, so
 				// none miss the current state.
 				if( _isInitialized )
 				{
-					// Locks on the delegate instance, which changes with every += and so gives no
-					// shared exclusion.
-					lock( _updatedEvent )
+					// Locks on the update lock, so the call does not overlap a copy in Update.
+					lock( _updateLock )
 					{
 						value(this, null);
 					}
@@ -67,7 +66,7 @@ namespace GisCore.PluginProperties
 			}
 			remove
 			{
-				_updatedEvent -= value;
+				lock( _updateLock ) _updatedEvent -= value;
 			}
 		}
 		
@@ -164,9 +163,8 @@ namespace GisCore.PluginProperties
 			lock (_updateLock)
 			{
 				var handler = PropertyChanged;
-				// The handler is tested on the copy, but the field is invoked, so a change in
-				// between could still null it.
-				if (handler != null) PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
+				// The copy is tested and invoked, so a change in between cannot null it.
+				if (handler != null) handler(this, new PropertyChangedEventArgs(propertyName));
 			}
 		}
 
@@ -187,7 +185,7 @@ namespace GisCore.PluginProperties
 		protected void OnUpdate()
 		{
 			var handler = _updatedEvent;
-			if (_updatedEvent != null)
+			if (handler != null)
 			{
 				handler(this, null);
 			}

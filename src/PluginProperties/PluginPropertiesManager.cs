@@ -164,7 +164,7 @@ namespace GisCore.PluginProperties
             // not even from defaults.
             if (File.Exists(fileName))
             {
-                using (FileStream fs = new FileStream(fileName, FileMode.Open))
+                using (FileStream fs = new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
                 {
                     // Decodes with the system default code page, so a file written in another
                     // encoding may not round-trip non-ASCII text.
@@ -317,7 +317,10 @@ namespace GisCore.PluginProperties
                     if (config.Sections[SECTION_NAME] == null)
                         logger.Warn("Configuration was not found: " + SECTION_NAME);
                     else
+                    {
                         logger.Warn("Configuration is not compatible: " + SECTION_NAME);
+                        config.Sections.Remove(SECTION_NAME);
+                    }
 
                     section = new PluginPropertiesManagerSection();
                     // MachineToLocalUser allows the section to be defined at user level, which the

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;
@@ -317,6 +318,11 @@ namespace GisCore.Utils
 	public static class ObjectUtils
 	{
 		private static Logger Logger = LogManager.GetCurrentClassLogger();
+		/// <summary>
+		/// Serializers by serialized type, class type and ignored fields; one built with overrides
+		/// loads a new assembly that is never unloaded, so each is built once.
+		/// </summary>
+		private static readonly ConcurrentDictionary<string, XmlSerializer> Serializers = new ConcurrentDictionary<string, XmlSerializer>();
 		#region XML Serialize/Deserialize
 
 		/// <summary>
@@ -407,7 +413,8 @@ namespace GisCore.Utils
 				var sb = new StringBuilder();
 				// The serializer uses the runtime type, so a derived instance keeps its own
 				// members.
-				var xs = new XmlSerializer(xmlObject.GetType(), overrides);
+				string key = xmlObject.GetType().AssemblyQualifiedName + "|" + classType?.AssemblyQualifiedName + "|" + (ignoredFields == null ? null : String.Join("|", ignoredFields));
+				var xs = Serializers.GetOrAdd(key, k => new XmlSerializer(xmlObject.GetType(), overrides));
 				var xmlWriterSettings = new XmlWriterSettings();
 				XmlWriter xmlWriter = XmlWriter.Create(sb, xmlWriterSettings);
 				xs.Serialize(xmlWriter, xmlObject);
@@ -416,10 +423,9 @@ namespace GisCore.Utils
 			}
 			catch (Exception ex)
 			{
-				// Any failure is logged and an empty string returned, so callers cannot tell an
-				// error from empty output.
+				// Any failure is logged and passed on to the caller.
 				Logger.Error(ex.Message, ex.StackTrace);
-				return String.Empty;
+				throw;
 			}
 			finally
 			{
@@ -529,12 +535,20 @@ namespace GisCore.Utils
 			}
 			else if (type.IsArray)
 			{
-				Type elementType = type.GetElementType();
 				var array = obj as Array;
-				Array copied = Array.CreateInstance(elementType, array.Length);
+				// The shallow clone keeps the shape, rank and bounds; each element is then
+				// replaced by its copy, walking the indexes in row-major order.
+				Array copied = (Array)array.Clone();
+				int[] index = new int[array.Rank];
 				for (int i = 0; i < array.Length; i++)
 				{
-					copied.SetValue(Process(array.GetValue(i)), i);
+					int rest = i;
+					for (int d = array.Rank - 1; d >= 0; d--)
+					{
+						index[d] = array.GetLowerBound(d) + rest % array.GetLength(d);
+						rest /= array.GetLength(d);
+					}
+					copied.SetValue(Process(array.GetValue(index)), index);
 				}
 				return Convert.ChangeType(copied, obj.GetType());
 			}
@@ -542,9 +556,13 @@ namespace GisCore.Utils
 			{
 				// Needs a public parameterless constructor, or Activator throws.
 				object toret = Activator.CreateInstance(obj.GetType());
-				// Only fields declared on the runtime type are listed, so private fields of base
-				// classes are not copied.
-				FieldInfo[] fields =  type.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+				// Each class up the chain lists the fields it declares, so private fields of base
+				// classes are copied too.
+				var fields = new List<FieldInfo>();
+				for (Type declaring = type; declaring != null; declaring = declaring.BaseType)
+				{
+					fields.AddRange(declaring.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly));
+				}
 				foreach (FieldInfo field in fields)
 				{
 					object fieldValue = field.GetValue(obj);
@@ -623,9 +641,9 @@ namespace GisCore.Utils
 			lock (freeResource)
 			{
 				freeResource.Enqueue(resource);
-				// The queue's own Pulse targets its inner queue; this one wakes the waiters in
+				// The queue's own Pulse targets its inner queue; this one wakes all the waiters in
 				// Wait and Get that are blocked on freeResource.
-				Monitor.Pulse(freeResource);
+				Monitor.PulseAll(freeResource);
 			}
 		}
 
@@ -724,7 +742,7 @@ namespace GisCore.Utils
 			// The pulse runs even when nothing was returned, which is harmless.
 			lock (freeResource)
 			{
-				Monitor.Pulse(freeResource);
+				Monitor.PulseAll(freeResource);
 			}
 
 			return result;
@@ -911,6 +929,11 @@ namespace GisCore.Utils
 		/// <returns> True, if worker can be executed, otherwise failed </returns>
 		public bool RunWorkerAsync(object arg)
 		{
+			// On the worker's own thread (from DoWork or RunWorkerCompleted), the new run starts
+			// from the pool once this one has ended.
+			if (Thread.CurrentThread.Equals(_thread))
+				return ThreadPool.QueueUserWorkItem(delegate { Wait(); RunWorkerAsync(arg); });
+
 			// Any previous run is aborted and waited for first, so only one run is active at a
 			// time.
 			Abort();
@@ -971,7 +994,7 @@ namespace GisCore.Utils
 				finally
 				{
 					// Cancel reflects CancellationPending even when DoWork left e.Cancel unset.
-					e.Cancel = CancellationPending;
+					e.Cancel = e.Cancel || CancellationPending;
 					_sw.Stop();
 				}
 			}
@@ -1037,7 +1060,7 @@ namespace GisCore.Utils
 				CancellationPending = false;
 				lock (_abortLocker)
 				{
-					Monitor.Pulse(_abortLocker);
+					Monitor.PulseAll(_abortLocker);
 				}
 			}
 		}

@@ -17,6 +17,7 @@ namespace GisCore.Tests
 
             Assert.Equal("node.Child.Name", Property.GetPropertyName(() => node.Child.Name));
             Assert.Equal("sample.Number", Property.GetPropertyName(() => sample.Number));
+            Assert.Equal("Empty", Property.GetPropertyName(() => string.Empty));
             Assert.Throws<Exception>(() => Property.GetPropertyName(() => new object()));
         }
 

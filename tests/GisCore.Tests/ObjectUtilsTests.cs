@@ -10,7 +10,12 @@ namespace GisCore.Tests
         public string Text;
     }
 
-    public class Node
+    public class Labelled
+    {
+        public string Label { get; set; }
+    }
+
+    public class Node : Labelled
     {
         public string Name;
         public Node Child;
@@ -38,6 +43,10 @@ namespace GisCore.Tests
             Assert.Equal(7, partial.Number);
             Assert.Null(partial.Text);
 
+            int assemblies = AppDomain.CurrentDomain.GetAssemblies().Length;
+            ObjectUtils.SeralizeObjectToXML(sample, typeof(Sample), new[] { "Text" });
+            Assert.Equal(assemblies, AppDomain.CurrentDomain.GetAssemblies().Length);
+
             Assert.Null(ObjectUtils.DeserializeXML<Sample>(string.Empty));
         }
 
@@ -51,13 +60,14 @@ namespace GisCore.Tests
         public void DeepCopyByReflectionCopiesGraphAndKeepsSubscribers()
         {
             int raised = 0;
-            var source = new Node { Name = "root", Child = new Node { Name = "child" }, Kids = new[] { new Node { Name = "kid" } } };
+            var source = new Node { Name = "root", Label = "base", Child = new Node { Name = "child" }, Kids = new[] { new Node { Name = "kid" } } };
             source.Changed += (s, e) => raised++;
 
             Node copy = ObjectUtils.DeepCopyByReflection(source);
 
             Assert.NotSame(source, copy);
             Assert.Equal("root", copy.Name);
+            Assert.Equal("base", copy.Label);
             Assert.NotSame(source.Child, copy.Child);
             Assert.Equal("child", copy.Child.Name);
             Assert.NotSame(source.Kids, copy.Kids);
@@ -66,6 +76,12 @@ namespace GisCore.Tests
 
             copy.RaiseChanged();
             Assert.Equal(1, raised);
+
+            var grid = new Node[,] { { new Node { Name = "a" }, null }, { null, new Node { Name = "d" } } };
+            Node[,] gridCopy = ObjectUtils.DeepCopyByReflection(grid);
+            Assert.NotSame(grid[1, 1], gridCopy[1, 1]);
+            Assert.Equal("d", gridCopy[1, 1].Name);
+            Assert.Null(gridCopy[0, 1]);
         }
     }
 }

@@ -1,6 +1,10 @@
+using System;
 using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
+using System.IO;
+using System.Threading;
 using GisCore.PluginEvents;
+using GisCore.PluginProperties;
 using Xunit;
 
 namespace GisCore.Tests
@@ -51,7 +55,28 @@ namespace GisCore.Tests
     {
         private class Handler : IEventHandler
         {
-            public void NotifyEvent(IPluginInfo sender, PluginEvent e) { }
+            public readonly CountdownEvent Delivered = new CountdownEvent(2);
+
+            public void NotifyEvent(IPluginInfo sender, PluginEvent e)
+            {
+                Delivered.Signal();
+                if (e.Name == "bad") throw new InvalidOperationException("bad event");
+            }
+        }
+
+        [Fact]
+        public void DeliveryGoesOnAfterAHandlerThrows()
+        {
+            using (var manager = new PluginEventManager())
+            {
+                var handler = new Handler();
+                manager.RegisterEvent(handler, "bad");
+                manager.RegisterEvent(handler, "good");
+
+                manager.RaiseEvent(this, new PluginEvent("bad"));
+                manager.RaiseEvent(this, new PluginEvent("good"));
+                Assert.True(handler.Delivered.Wait(5000));
+            }
         }
 
         [Fact]
@@ -68,6 +93,27 @@ namespace GisCore.Tests
                 Assert.Throws<PluginEventException>(() => manager.RaiseEvent(null, new PluginEvent("a")));
                 Assert.Throws<PluginEventException>(() => manager.RaiseEvent(this, null));
             }
+        }
+    }
+
+    public class PluginPropertiesManagerTests
+    {
+        [Fact]
+        public void SavedFileLoadsWhileOpenElsewhere()
+        {
+            string fileName = Path.GetTempFileName();
+            using (var container = new CompositionContainer(new TypeCatalog(typeof(PluginPropertiesManager))))
+            {
+                var manager = container.GetExportedValue<IPluginPropertiesManager>();
+                manager.Save(fileName);
+                Assert.Contains("ArrayOfProperty", File.ReadAllText(fileName));
+
+                using (new FileStream(fileName, FileMode.Open, FileAccess.Read, FileShare.Read))
+                {
+                    manager.Load(fileName);
+                }
+            }
+            File.Delete(fileName);
         }
     }
 }

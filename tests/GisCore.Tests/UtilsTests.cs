@@ -63,6 +63,24 @@ namespace GisCore.Tests
             Assert.False(pool.Release("never handed out"));
             Assert.True(pool.Release(resource));
         }
+
+        [Fact]
+        public void AddWakesGetWhileAnotherThreadWaits()
+        {
+            var pool = new ResourcePool<string>();
+            var waiter = new Thread(pool.Wait) { IsBackground = true };
+            waiter.Start();
+            Thread.Sleep(100);
+            string taken = null;
+            var getter = new Thread(() => taken = pool.Get()) { IsBackground = true };
+            getter.Start();
+            Thread.Sleep(100);
+
+            pool.Add("a");
+
+            Assert.True(getter.Join(5000));
+            Assert.Equal("a", taken);
+        }
     }
 
     public class ThreadWorkerTests
@@ -108,6 +126,35 @@ namespace GisCore.Tests
                 while (!worker.CancellationPending) Thread.Sleep(10);
             }, w => w.Cancel());
             Assert.True(completed.Cancelled);
+        }
+
+        [Fact]
+        public void EveryWaitingThreadWakesAtTheEnd()
+        {
+            var gate = new ManualResetEvent(false);
+            var worker = new ThreadWorker();
+            worker.DoWork += (s, e) => gate.WaitOne();
+            worker.RunWorkerAsync();
+            var waiters = new[] { new Thread(worker.Wait) { IsBackground = true }, new Thread(worker.Wait) { IsBackground = true } };
+            foreach (var waiter in waiters) waiter.Start();
+            Thread.Sleep(200);
+
+            gate.Set();
+
+            foreach (var waiter in waiters) Assert.True(waiter.Join(5000));
+        }
+
+        [Fact]
+        public void CompletedHandlerCanStartTheNextRun()
+        {
+            var worker = new ThreadWorker();
+            var runs = new CountdownEvent(2);
+            worker.DoWork += (s, e) => runs.Signal();
+            worker.RunWorkerCompleted += (s, e) => { if (runs.CurrentCount > 0) worker.RunWorkerAsync(); };
+
+            worker.RunWorkerAsync();
+
+            Assert.True(runs.Wait(5000));
         }
 
         [Fact]
