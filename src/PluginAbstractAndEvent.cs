@@ -202,8 +202,7 @@ namespace GisCore
 		#endregion
 	}
 
-	[
-	Serializable]
+	[Serializable]
 	public class PluginEventException : Exception
 	{
 		/// <summary>
