@@ -175,8 +175,6 @@ namespace GisCore.Utils
 		/// </summary>
 		static CoordinateConverter()
 		{
-			var cFac = new CoordinateSystemFactory();
-
 			//Preset of WGS84 coordinate system
 			CoordinateSystem gcs1 = GeographicCoordinateSystem.WGS84;
 			//Preset of JTSK coordinate system
@@ -550,7 +548,7 @@ namespace GisCore.Utils
 					}
 					copied.SetValue(Process(array.GetValue(index)), index);
 				}
-				return Convert.ChangeType(copied, obj.GetType());
+				return copied;
 			}
 			else if (type.IsClass)
 			{
@@ -583,7 +581,7 @@ namespace GisCore.Utils
 				throw new ArgumentException("Unknown type");
 		}
 
-		private static bool IsEvent(object o, FileInfo fi)
+		private static bool IsEvent(object o, FieldInfo fi)
 		{
 			return o.GetType().GetEvent(fi.Name) != null;
 		}
@@ -756,8 +754,7 @@ namespace GisCore.Utils
 		{
 			lock (usedResource)
 			{
-				T[] used = usedResource.ToArray();
-				return used;
+				return usedResource.ToArray();
 			}
 		}
 
