@@ -215,7 +215,7 @@ namespace GisCore.PluginEvents
                                 logger.Fatal("EventHandler is NULL reference");
                             }
 
-                            var tmp = System.DateTime.Now;
+                            var start = System.DateTime.Now;
                             // Each handler's failure is caught separately so one plugin cannot
                             // stop delivery to the others; the sender is passed as null.
                             try { eh.NotifyEvent(null, pe); }
@@ -232,11 +232,11 @@ namespace GisCore.PluginEvents
                                 IPlugin plugin = eh as IPlugin;
                                 if (plugin == null)
                                 {
-                                    logger.Trace(string.Format("Notified[Event.Name={0}] => [time={1}]", new object[] { pe.Name, (System.DateTime.Now - tmp).Ticks }));
+                                    logger.Trace(string.Format("Notified[Event.Name={0}] => [time={1}]", pe.Name, (System.DateTime.Now - start).Ticks));
                                 }
                                 else
                                 {
-                                    logger.Trace(string.Format("Notified[Plugin.ID={0}, Event.Name={1}] => [time={2}]", plugin.Id, pe.Name, (System.DateTime.Now - tmp).Ticks ));
+                                    logger.Trace(string.Format("Notified[Plugin.ID={0}, Event.Name={1}] => [time={2}]", plugin.Id, pe.Name, (System.DateTime.Now - start).Ticks));
                                 }
                             }
                         });
