@@ -18,8 +18,7 @@ namespace GisCore.Extensions
         /// <returns>Property name refered by the specified expression.</returns>
         public static string GetPropertyName<T>(this T @object, Expression<Func<T, object>> expression)
         {
-            Expression exp = expression.Body;
-            return GetMemberName(exp);
+            return GetMemberName(expression.Body);
         }
 
         /// <summary>
@@ -34,8 +33,7 @@ namespace GisCore.Extensions
         /// <returns>Property name refered by the specified expression.</returns>
         public static string GetPropertyName(this object @object, Expression<Func<object>> expression)
         {
-            Expression exp = expression.Body;
-            return GetMemberName(exp);
+            return GetMemberName(expression.Body);
         }
 
         /// <summary>
@@ -46,8 +44,7 @@ namespace GisCore.Extensions
         /// <returns>Property name refered by the specified expression.</returns>
         public static string GetPropertyName<T>(Expression<Func<T, object>> expression)
         {
-            Expression exp = expression.Body;
-            return GetMemberName(exp);
+            return GetMemberName(expression.Body);
         }
 
         /// <summary>
@@ -57,8 +54,7 @@ namespace GisCore.Extensions
         /// <returns>Property name refered by the specified expression.</returns>
         public static string GetPropertyName(Expression<Func<object>> expression)
         {
-            Expression exp = expression.Body;
-            return GetMemberName(exp);
+            return GetMemberName(expression.Body);
         }
 
         /// <summary>

@@ -128,7 +128,7 @@ namespace GisCore.PluginProperties
         /// <param name="fileName">Settings file name.</param>
         public virtual void Save(string fileName)
         {
-            (Serialize()).WriteToFile(fileName);
+            Serialize().WriteToFile(fileName);
         }
         #endregion Save
 
