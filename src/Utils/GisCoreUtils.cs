@@ -176,7 +176,7 @@ namespace GisCore.Utils
 		static CoordinateConverter()
 		{
 			//Preset of WGS84 coordinate system
-			CoordinateSystem gcs1 = GeographicCoordinateSystem.WGS84;
+			CoordinateSystem wgs84 = GeographicCoordinateSystem.WGS84;
 			//Preset of JTSK coordinate system
 			const string inWkt = "PROJCS[\"S-JTSK_Krovak_East_North\",GEOGCS[\"GCS_S_JTSK\"," + 
 					"DATUM[\"Jednotne_Trigonometricke_Site_Katastralni\",SPHEROID[\"Bessel_1841\",6377397.155,299.1528128],TOWGS84[570.8,85.7,462.8,4.998,1.587,5.261,3.56]]," + 
@@ -187,13 +187,13 @@ namespace GisCore.Utils
 					"UNIT[\"Meter\",-1],AUTHORITY[\"EPSG\",\"102067\"]]";
 
 			// The cast gives null if the WKT is not a projected system.
-			var gcs2 = CoordinateSystemWktReader.Parse(inWkt) as ProjectedCoordinateSystem;
+			var jtsk = CoordinateSystemWktReader.Parse(inWkt) as ProjectedCoordinateSystem;
 
 			//Creation of a translation from WGS84 to JTSK and from JTSK to WGS84
-			jtskToWGStranslation = new CoordinateTransformationFactory().CreateFromCoordinateSystems(gcs1, gcs2 /* projected */);
+			jtskToWGStranslation = new CoordinateTransformationFactory().CreateFromCoordinateSystems(wgs84, jtsk /* projected */);
 			// Both fields hold the same WGS84-to-JTSK transformation; JtskToWGSConvert inverts it
 			// on each call.
-			wgsToJTSKtranslation = new CoordinateTransformationFactory().CreateFromCoordinateSystems(gcs1, gcs2 /* projected */);
+			wgsToJTSKtranslation = new CoordinateTransformationFactory().CreateFromCoordinateSystems(wgs84, jtsk /* projected */);
 		}
 
 		/// <summary>
